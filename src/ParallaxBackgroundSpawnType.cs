@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// How parallax background pieces are picked.
+/// </summary>
+public enum ParallaxBackgroundSpawnType
+{
+    Randomly,
+    AfterEachother
+}
