@@ -182,7 +182,7 @@ public class PlayerController : MonoBehaviour
 
             // Releasing jump while rising replaces the upward speed with a small force, giving a
             // shorter hop.
-            if ((canInterruptJump && upButton == ButtonState.Up && rb.velocity.y > 0) || Input.GetButtonUp("A" + playerNumber))
+            if (canInterruptJump && rb.velocity.y > 0 && (upButton == ButtonState.Up || Input.GetButtonUp("A" + playerNumber)))
             {
                 canInterruptJump = false;
                 rb.velocity = new Vector3(rb.velocity.x, 0);
