@@ -285,7 +285,8 @@ public static class PlayerLoop
         Time.frameCount++;
         Time.time += Time.deltaTime;
 
-        foreach (GameObject obj in objects.ToList())
+        // Wake goes through the children, so only the roots are handed to it.
+        foreach (GameObject obj in objects.Where(obj => obj.transform.parent == null).ToList())
             Wake(obj);
         foreach (MonoBehaviour behaviour in Live(false))
         {
