@@ -308,8 +308,7 @@ public class PlayerController : MonoBehaviour
     {
         if (graphics.rotation != rotObj.rotation)
         {
-            Quaternion.Lerp(rotObj.rotation, graphics.rotation, Time.deltaTime * 10f);
-            graphics.rotation = rotObj.rotation;
+            graphics.rotation = Quaternion.Lerp(graphics.rotation, rotObj.rotation, Time.deltaTime * 10f);
 
             print(graphics.rotation.eulerAngles.z + " - " + rotObj.rotation.eulerAngles.z);
         }
@@ -394,12 +393,12 @@ public class PlayerController : MonoBehaviour
     private void OnWorldStateChanged(WorldState worldState)
     {
         // Each change first resets to the normal pose, so a switch away from the cave undoes the
-        // swim setup.
+        // swim setup, also for a player stumbling there, whose stumble goes on.
         graphics.localPosition = graphicsNormalPos;
 
         anim.SetBool("Swim", false);
 
-        if (playerState == PlayerState.Swim)
+        if (playerState == PlayerState.Swim || rb.gravityScale == 0f)
         {
             swimCollider.enabled = false;
             dashCollider.enabled = false;
@@ -407,7 +406,8 @@ public class PlayerController : MonoBehaviour
 
             anim.SetBool("Swim", false);
             rb.gravityScale = 1f;
-            playerState = PlayerState.Normal;
+            if (playerState == PlayerState.Swim)
+                playerState = PlayerState.Normal;
         }
 
         switch (worldState)

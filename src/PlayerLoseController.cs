@@ -62,6 +62,11 @@ public class PlayerLoseController : MonoBehaviour
 
     private void OnGameOver(LastPlayerWon winner)
     {
+        // The match ends once, though the scene may change some frames later.
+        if (!enabled)
+            return;
+        enabled = false;
+
         GameController.LastPlayerWon = winner;
         // Resets the static world state so the next round starts in Normal.
         GameController.worldState = WorldState.Normal;

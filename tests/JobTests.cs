@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -130,6 +131,18 @@ public class JobTests : GameTest
     }
 
     [Fact]
+    public void LeavingTheCaveMidStumbleRestoresGravity()
+    {
+        PlayerController player = StartLevel()[1];
+        ToCave();
+        Type("press KeyboardDown", "wait 2", "release KeyboardDown");
+        GameController.ChangeWorldState();
+
+        Assert.True(Anim(player).GetBool("Stumble"));
+        Assert.Equal(1f, Body(player).gravityScale);
+    }
+
+    [Fact]
     public void StumbleAndSlowDownSlowThePlayerForAWhile()
     {
         PlayerController player = StartLevel()[0];
@@ -222,17 +235,20 @@ public class JobTests : GameTest
     }
 
     [Theory]
-    [InlineData(0, -40f, LastPlayerWon.Player2)]
-    [InlineData(1, -40f, LastPlayerWon.Player1)]
-    [InlineData(0, 40f, LastPlayerWon.Player1)]
-    [InlineData(1, 40f, LastPlayerWon.Player2)]
-    public void LoseDistanceBehindLosesAndAheadWins(int index, float x, LastPlayerWon winner)
+    [InlineData(-40f, 0f, LastPlayerWon.Player2)]
+    [InlineData(0f, -40f, LastPlayerWon.Player1)]
+    [InlineData(40f, 0f, LastPlayerWon.Player1)]
+    [InlineData(0f, 40f, LastPlayerWon.Player2)]
+    [InlineData(-40f, 40f, LastPlayerWon.Player2)]
+    public void LoseDistanceBehindLosesAndAheadWinsOnce(float x1, float x2, LastPlayerWon winner)
     {
-        PlayerController player = StartLevel()[index];
-        player.transform.position = new Vector3(x, player.transform.position.y);
+        PlayerController[] players = StartLevel();
+        players[0].transform.position = new Vector3(x1, -6.5f);
+        players[1].transform.position = new Vector3(x2, -6.5f);
         Type("wait 1");
 
         Assert.Equal(winner, GameController.LastPlayerWon);
+        Assert.Single(Regex.Matches(output.ToString(), "PlayerDeath"));
     }
 
     [Fact]
