@@ -4,9 +4,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// One test a job, through the scenes that the start builds, and the rules the jobs rest on.
+/// Plays the scenes that the start builds, and checks the rules that play rests on.
 /// </summary>
-public class JobTests : GameTest
+public class GameplayTests : GameTest
 {
     [Theory]
     [InlineData("Space")]
