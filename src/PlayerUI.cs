@@ -13,12 +13,12 @@ public class PlayerUI : MonoBehaviour
     private GameObject[] charges;
 
     private PlayerController target;
-    private RectTransform rectTransfrom;
+    private RectTransform rectTransform;
     private TextMeshProUGUI nameTxt;
 
     public void Setup(PlayerController _target)
     {
-        rectTransfrom = GetComponent<RectTransform>();
+        rectTransform = GetComponent<RectTransform>();
         nameTxt = GetComponentInChildren<TextMeshProUGUI>();
 
         target = _target;
@@ -37,7 +37,7 @@ public class PlayerUI : MonoBehaviour
     private void Update()
     {
         if (target != null)
-            rectTransfrom.position = Camera.main.WorldToScreenPoint(target.transform.position) + offset;
+            rectTransform.position = Camera.main.WorldToScreenPoint(target.transform.position) + offset;
     }
 
     /// <summary>
