@@ -27,7 +27,7 @@ public class SpawnRandomizer : MonoBehaviour
     private void GiveRandomPos()
     {
         if (RandomizeScale)
-            transform.localScale = Vector3.one * (Random.Range(MinimumScale, MaximumScale));
+            transform.localScale = Vector3.one * Random.Range(MinimumScale, MaximumScale);
 
         // In the cave, scale is still randomised but the height stays at the cave value.
         if (GameController.worldState == WorldState.Cave) return;

@@ -41,7 +41,7 @@ public class WorldGenerator : MonoBehaviour
         {
             var wP = Instantiate(StartWorldPartPrefab, Vector3.zero, Quaternion.identity);
             float length = wP.GetComponent<WorldPart>().CalculateMaxX();
-            wP.transform.position = Vector3.right * (WorldEndPoint) + Vector3.up * YOffset;
+            wP.transform.position = Vector3.right * WorldEndPoint + Vector3.up * YOffset;
             WorldEndPoint += length;
         }
     }
@@ -63,9 +63,9 @@ public class WorldGenerator : MonoBehaviour
         // z = 1 places the part behind the z = 0 plane.
         Vector3 center = new Vector3(WorldEndPoint, 0, 1) + Vector3.up * YOffset;
 
-        GameObject tmp2 = Instantiate(wP.Prefab, center, Quaternion.identity);
+        GameObject part = Instantiate(wP.Prefab, center, Quaternion.identity);
         WorldEndPoint += wP.Length;
-        LiveParts.Enqueue(tmp2);
+        LiveParts.Enqueue(part);
         RunCleanUp();
     }
 
@@ -81,7 +81,7 @@ public class WorldGenerator : MonoBehaviour
     private SpawnableWorldPart GetNextWorldPart()
     {
         // Uniform pick; an empty WorldPartsPrefabs array leaves nothing to return.
-        return WorldParts[UnityEngine.Random.Range(0, WorldParts.Length)];
+        return WorldParts[Random.Range(0, WorldParts.Length)];
     }
 
     public class ParallaxLayer
