@@ -250,13 +250,11 @@ public class PlayerController : MonoBehaviour
     {
         speedupTimer -= Time.fixedDeltaTime;
 
-        // 2.5f / 2 works out to 1.25.
-        float speedup = speedupTimer > 0 ? 2.5f / 2 : 1;
+        float speedup = speedupTimer > 0 ? 1.25f : 1;
 
         float yVel = rb.velocity.y;
 
-        // The second check is always true once the first holds.
-        if (playerState == PlayerState.Swim && playerState != PlayerState.Stumble)
+        if (playerState == PlayerState.Swim)
         {
             // Swimming has no gravity, so vertical speed is set directly: full speed up or down,
             // otherwise zero.
@@ -276,7 +274,7 @@ public class PlayerController : MonoBehaviour
         {
             // Normalised to 0..1 across stumbleTime, so stumbleCurve is sampled over that range.
             stumbleTimer += Time.deltaTime * (1 / stumbleTime);
-            InternalMoveSpeed = (stumbleCurve.Evaluate(stumbleTimer));
+            InternalMoveSpeed = stumbleCurve.Evaluate(stumbleTimer);
             // Overrides the speed the setter just applied, so the stumble animation plays at
             // normal rate.
             anim.speed = 1f;
